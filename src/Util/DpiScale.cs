@@ -22,8 +22,10 @@ namespace BelvaTra.WebViewCtrl.Util
                     return _dpiVal;
                 }
 
-                // The Graphics object from FromHwnd is not disposed here.
-                _dpiVal = Graphics.FromHwnd(IntPtr.Zero).DpiX / 96f;
+                using (var graphics = Graphics.FromHwnd(IntPtr.Zero))
+                {
+                    _dpiVal = graphics.DpiX / 96f;
+                }
                 return _dpiVal;
             }
             catch { }
