@@ -30,11 +30,11 @@ namespace BelvaTra.WebViewCtrl
         {
             get
             {
-                return (System.Boolean)base.GetValue(ActiveControlLifespanProperty);
+                return (bool)GetValue(ActiveControlLifespanProperty);
             }
             set
             {
-                base.SetValue(ActiveControlLifespanProperty, value);
+                SetValue(ActiveControlLifespanProperty, value);
             }
         }
 
