@@ -44,8 +44,8 @@ namespace BelvaTra.WebViewCtrl
         /// These counters only name the debug PNG dumps. They are static, so all instances share
         /// one sequence.
         /// </summary>
-        private static int iFileIndex3 = 0;
-        private static int iFileIndex4 = 0;
+        private static int _dirtyRectDumpIndex = 0;
+        private static int _fullFrameDumpIndex = 0;
 
         /// <summary>
         /// The alpha map read by hit testing. It is replaced on the UI thread, so HitTestCore
@@ -220,12 +220,12 @@ namespace BelvaTra.WebViewCtrl
                     {
                         // The second term is always zero because DirtyH*4 is a multiple of 4, so
                         // the stride is just DirtyW*4. Example: DirtyW 10 gives stride 40.
-                        int nStride1 = paintBitUpdatedEventArgs.DirtyW * BPP + (paintBitUpdatedEventArgs.DirtyH * BPP) % BPP;
-                        var allocHGlobal1 = Marshal.AllocHGlobal(paintBitUpdatedEventArgs.Buffer.Length);
-                        Marshal.Copy(paintBitUpdatedEventArgs.Buffer, 0, allocHGlobal1, paintBitUpdatedEventArgs.Buffer.Length);
-                        using (var bitmap = new System.Drawing.Bitmap(paintBitUpdatedEventArgs.DirtyW, paintBitUpdatedEventArgs.DirtyH, nStride1, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, allocHGlobal1))
+                        int nDumpStride = paintBitUpdatedEventArgs.DirtyW * BPP + (paintBitUpdatedEventArgs.DirtyH * BPP) % BPP;
+                        var dumpBuffer = Marshal.AllocHGlobal(paintBitUpdatedEventArgs.Buffer.Length);
+                        Marshal.Copy(paintBitUpdatedEventArgs.Buffer, 0, dumpBuffer, paintBitUpdatedEventArgs.Buffer.Length);
+                        using (var bitmap = new System.Drawing.Bitmap(paintBitUpdatedEventArgs.DirtyW, paintBitUpdatedEventArgs.DirtyH, nDumpStride, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, dumpBuffer))
                         {
-                            bitmap.Save($"D:\\t3\\{paintBitUpdatedEventArgs.PaintIndex}_{iFileIndex3++}.png", System.Drawing.Imaging.ImageFormat.Png);
+                            bitmap.Save($"D:\\t3\\{paintBitUpdatedEventArgs.PaintIndex}_{_dirtyRectDumpIndex++}.png", System.Drawing.Imaging.ImageFormat.Png);
                         }
                     }
                 }
@@ -316,12 +316,12 @@ namespace BelvaTra.WebViewCtrl
                             {
                                 if (Directory.Exists("D:\\t4"))
                                 {
-                                    int nStride_1 = paintBitUpdatedEventArgs.Width * BPP + (paintBitUpdatedEventArgs.Height * BPP) % BPP;
-                                    var allocHGlobal_1 = _frameBitmap.BackBuffer;
-                                    Marshal.Copy(paintBitUpdatedEventArgs.Buffer, 0, allocHGlobal_1, paintBitUpdatedEventArgs.Buffer.Length);
-                                    using (var bitmap1 = new System.Drawing.Bitmap(paintBitUpdatedEventArgs.Width, paintBitUpdatedEventArgs.Height, nStride_1, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, allocHGlobal_1))
+                                    int nDumpStride = paintBitUpdatedEventArgs.Width * BPP + (paintBitUpdatedEventArgs.Height * BPP) % BPP;
+                                    var dumpBuffer = _frameBitmap.BackBuffer;
+                                    Marshal.Copy(paintBitUpdatedEventArgs.Buffer, 0, dumpBuffer, paintBitUpdatedEventArgs.Buffer.Length);
+                                    using (var bitmap = new System.Drawing.Bitmap(paintBitUpdatedEventArgs.Width, paintBitUpdatedEventArgs.Height, nDumpStride, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, dumpBuffer))
                                     {
-                                        bitmap1.Save($"D:\\t4\\{paintBitUpdatedEventArgs.PaintIndex}_{iFileIndex4++}.png", System.Drawing.Imaging.ImageFormat.Png);
+                                        bitmap.Save($"D:\\t4\\{paintBitUpdatedEventArgs.PaintIndex}_{_fullFrameDumpIndex++}.png", System.Drawing.Imaging.ImageFormat.Png);
                                     }
                                 }
                             }
@@ -353,7 +353,7 @@ namespace BelvaTra.WebViewCtrl
             try
             {
                 int BPP = 4;
-                byte[] tmpAlphtData;
+                byte[] frameAlphaData;
                 var frameBitmap = new WriteableBitmap(paintBitUpdatedEventArgs.Width, paintBitUpdatedEventArgs.Height, 96, 96, PixelFormats.Pbgra32, null);
                 // The modulo term is always zero, so the stride is Width*4. Example: Width 800
                 // gives stride 3200.
@@ -367,10 +367,10 @@ namespace BelvaTra.WebViewCtrl
                 int nPointCount = paintBitUpdatedEventArgs.Width * paintBitUpdatedEventArgs.Height;
                 // A new array per frame means the UI thread swaps in a complete map. Hit tests
                 // never see a half-written frame.
-                tmpAlphtData = new byte[nPointCount];
+                frameAlphaData = new byte[nPointCount];
                 for (int i = 0; i < nPointCount; ++i)
                 {
-                    tmpAlphtData[i] = paintBitUpdatedEventArgs.Buffer[i * BPP + 3];
+                    frameAlphaData[i] = paintBitUpdatedEventArgs.Buffer[i * BPP + 3];
                 }
 
                 // Invoke blocks the callback thread until the UI thread has taken this frame,
@@ -380,7 +380,7 @@ namespace BelvaTra.WebViewCtrl
                     // Record width, height and paint data
                     _imageAlphaData.Width = paintBitUpdatedEventArgs.Width;
                     _imageAlphaData.Height = paintBitUpdatedEventArgs.Height;
-                    _imageAlphaData.PointAlphaData = tmpAlphtData;
+                    _imageAlphaData.PointAlphaData = frameAlphaData;
 
                     // Associate the frameBitmap bitmap with the image control.
                     _offScreenRenderContainer.Source = frameBitmap;
@@ -388,12 +388,12 @@ namespace BelvaTra.WebViewCtrl
                     {
                         if (Directory.Exists("D:\\t4"))
                         {
-                            int nStride_1 = paintBitUpdatedEventArgs.Width * BPP * 1 + (paintBitUpdatedEventArgs.Height * BPP) % BPP;
-                            var allocHGlobal_1 = Marshal.AllocHGlobal(paintBitUpdatedEventArgs.Buffer.Length);
-                            Marshal.Copy(paintBitUpdatedEventArgs.Buffer, 0, allocHGlobal_1, paintBitUpdatedEventArgs.Buffer.Length);
-                            using (var bitmap1 = new System.Drawing.Bitmap(paintBitUpdatedEventArgs.Width, paintBitUpdatedEventArgs.Height, nStride_1, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, allocHGlobal_1))
+                            int nDumpStride = paintBitUpdatedEventArgs.Width * BPP * 1 + (paintBitUpdatedEventArgs.Height * BPP) % BPP;
+                            var dumpBuffer = Marshal.AllocHGlobal(paintBitUpdatedEventArgs.Buffer.Length);
+                            Marshal.Copy(paintBitUpdatedEventArgs.Buffer, 0, dumpBuffer, paintBitUpdatedEventArgs.Buffer.Length);
+                            using (var bitmap = new System.Drawing.Bitmap(paintBitUpdatedEventArgs.Width, paintBitUpdatedEventArgs.Height, nDumpStride, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, dumpBuffer))
                             {
-                                bitmap1.Save($"D:\\t4\\{iFileIndex4++}.png", System.Drawing.Imaging.ImageFormat.Png);
+                                bitmap.Save($"D:\\t4\\{_fullFrameDumpIndex++}.png", System.Drawing.Imaging.ImageFormat.Png);
                             }
                         }
                     }
