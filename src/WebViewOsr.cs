@@ -357,7 +357,7 @@ namespace BelvaTra.WebViewCtrl
                 var frameBitmap = new WriteableBitmap(paintBitUpdatedEventArgs.Width, paintBitUpdatedEventArgs.Height, 96, 96, PixelFormats.Pbgra32, null);
                 // The modulo term is always zero, so the stride is Width*4. Example: Width 800
                 // gives stride 3200.
-                int nStride = paintBitUpdatedEventArgs.Width * 4 * 1 + (paintBitUpdatedEventArgs.Width * BPP) % 4;
+                int nStride = paintBitUpdatedEventArgs.Width * BPP + (paintBitUpdatedEventArgs.Width * BPP) % 4;
                 Int32Rect rect = new Int32Rect(0, 0, paintBitUpdatedEventArgs.Width, paintBitUpdatedEventArgs.Height);
                 frameBitmap.WritePixels(rect, paintBitUpdatedEventArgs.Buffer, nStride, 0);
                 // Freezing lets a bitmap created on the callback thread be handed to the UI
@@ -388,7 +388,7 @@ namespace BelvaTra.WebViewCtrl
                     {
                         if (Directory.Exists("D:\\t4"))
                         {
-                            int nDumpStride = paintBitUpdatedEventArgs.Width * BPP * 1 + (paintBitUpdatedEventArgs.Height * BPP) % BPP;
+                            int nDumpStride = paintBitUpdatedEventArgs.Width * BPP + (paintBitUpdatedEventArgs.Height * BPP) % BPP;
                             var dumpBuffer = Marshal.AllocHGlobal(paintBitUpdatedEventArgs.Buffer.Length);
                             Marshal.Copy(paintBitUpdatedEventArgs.Buffer, 0, dumpBuffer, paintBitUpdatedEventArgs.Buffer.Length);
                             using (var bitmap = new System.Drawing.Bitmap(paintBitUpdatedEventArgs.Width, paintBitUpdatedEventArgs.Height, nDumpStride, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, dumpBuffer))
