@@ -31,11 +31,11 @@ namespace BelvaTra.WebViewCtrl
         {
             get
             {
-                return (string)base.GetValue(UrlProperty);
+                return (string)GetValue(UrlProperty);
             }
             set
             {
-                base.SetValue(UrlProperty, value);
+                SetValue(UrlProperty, value);
             }
         }
 
